@@ -49,14 +49,14 @@ namespace DesignatorPlus
         {
             if (!IsBlueprintOrFrame(t)) return false;
             CompForbiddable comp = t.TryGetComp<CompForbiddable>();
-            return comp != null && comp.Forbidden == false;
+            return comp != null && !comp.Forbidden;
         }
 
         public static bool CanUnforbid(Thing t)
         {
             if (!IsBlueprintOrFrame(t)) return false;
             CompForbiddable comp = t.TryGetComp<CompForbiddable>();
-            return comp != null && comp.Forbidden == true;
+            return comp != null && comp.Forbidden;
         }
 
         public static void SetForbidden(Thing t, bool value)
@@ -91,13 +91,11 @@ namespace DesignatorPlus
             List<Thing> things = c.GetThingList(map);
             for (int i = 0; i < things.Count; i++)
             {
-                bool applies = value ? CanForbid(things[i]) : CanUnforbid(things[i]);
-                if (applies)
+                if (value ? CanForbid(things[i]) : CanUnforbid(things[i]))
                     SetForbidden(things[i], value);
             }
         }
 
-        // Marker is drawn at AltitudeLayer.MetaOverlays so it shows above buildings.
         private static readonly HashSet<Thing> s_seen = new HashSet<Thing>();
 
         /// <summary>
